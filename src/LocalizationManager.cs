@@ -95,10 +95,12 @@ public class LocalizationManager : MonoBehaviour
         Button playBtn = root.Q<Button>("play-button");
         Button settingsBtn = root.Q<Button>("settings-button");
         Button backBtn = root.Q<Button>("back-button");
+        Button aboutBtn = root.Q<Button>("about-button");
 
         if (playBtn != null) playBtn.text = GetText("menu_play");
         if (settingsBtn != null) settingsBtn.text = GetText("menu_settings");
         if (backBtn != null) backBtn.text = GetText("menu_back");
+        if (aboutBtn != null) aboutBtn.text = GetText("about-button");
 
         // Переводим ползунки и элементы панели настроек
         Slider musicSlider = root.Q<Slider>("MusicSlider");
