@@ -53,6 +53,10 @@ namespace UnityEngine
             {
                 Debug.LogError($"bad command: {line.Trim()}");
             }
+            catch (Exception e)
+            {
+                Debug.LogError($"{e.GetType().Name}: {e.Message}\n{e.StackTrace}");
+            }
         }
 
         static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
