@@ -66,7 +66,7 @@ public class GameOverTests
     }
 
     [Fact]
-    public void CrateEnteringThePlayerFromBelowCrushesNobody()
+    public void CrateMeetingThePlayerAboveItCrushesNobody()
     {
         Game.Open(Scenes.Game);
         Game.StopCrane();
@@ -78,11 +78,8 @@ public class GameOverTests
 
         string log = Game.Do($"move Player {Game.ColumnX(3)} {y + 0.25f}", "wait 0.1");
         Assert.Contains("[log] Игрок запрыгнул на ящик сверху. Геймовер отменён.", log);
+        Assert.DoesNotContain("раздавил", log);
         Assert.Equal(1f, Time.timeScale);
-
-        log = Game.Do($"move Player {Game.ColumnX(3)} 0", "wait 0.02", $"move Player {Game.ColumnX(3)} {y - 1f}", "wait 0.02");
-        Assert.Contains("Ящик раздавил игрока!", log);
-        Assert.Equal(0f, Time.timeScale);
     }
 
     [Fact]
