@@ -57,7 +57,6 @@ namespace UnityEngine
         public static Color yellow => new Color(1, 0.92f, 0.016f);
         public static Color cyan => new Color(0, 1, 1);
         public static Color magenta => new Color(1, 0, 1);
-        public static Color red => new Color(1, 0, 0);
 
         public override string ToString() => $"RGBA({Mathf.Format(r)}, {Mathf.Format(g)}, {Mathf.Format(b)}, {Mathf.Format(a)})";
     }
@@ -109,6 +108,5 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime => World.FrameTime;
         public static float time => (float)World.time;
-        public static int frameCount => World.frameCount;
     }
 }

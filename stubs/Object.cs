@@ -75,8 +75,6 @@ namespace UnityEngine
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => activeSelf && !isPrefab && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
 
         internal GameObject(string name, bool prefab)
@@ -130,7 +128,7 @@ namespace UnityEngine
         {
             bool received = false;
             foreach (MonoBehaviour script in components.OfType<MonoBehaviour>().ToList())
-                received |= World.Call(script, methodName, false);
+                received |= World.Call(script, methodName);
             if (!received) Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
 
@@ -186,7 +184,7 @@ namespace UnityEngine
             {
                 if (isEnabled == value) return;
                 isEnabled = value;
-                if (awoken && gameObject.activeInHierarchy) World.Call(this, value ? "OnEnable" : "OnDisable", false);
+                if (awoken && gameObject.activeInHierarchy) World.Call(this, value ? "OnEnable" : "OnDisable");
             }
         }
     }
@@ -209,10 +207,8 @@ namespace UnityEngine
         internal int yieldFrame;
     }
 
-    public class YieldInstruction { }
-
     /// <summary>Resumes a coroutine after the given seconds of scaled time.</summary>
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -234,11 +230,7 @@ namespace UnityEngine
             set => localPosition = parentTransform == null ? value : value - parentTransform.position;
         }
 
-        public Transform parent
-        {
-            get => parentTransform;
-            set => SetParent(value);
-        }
+        public Transform parent => parentTransform;
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
