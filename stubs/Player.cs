@@ -154,6 +154,8 @@ namespace UnityEngine
                 if (go.GetComponent<TMPro.TextMeshPro>() is TMPro.TextMeshPro tmp && tmp) line += $" text \"{tmp.text}\"";
                 if (go.GetComponent<Light>() is Light light && light) line += $" intensity {Mathf.Format(light.intensity)}";
                 if (go.GetComponent<ParticleSystem>() is ParticleSystem ps && ps) line += $" particles {ps.particleCount}";
+                if (go.transform.localScale != Vector3.one) line += $" scale {Mathf.Format(go.transform.localScale.x)}";
+                if (go.transform.eulerAngles != Vector3.zero) line += $" rotation {go.transform.eulerAngles}";
                 Console.WriteLine(line);
             }
         }

@@ -159,7 +159,7 @@ namespace UnityEngine.UIElements
             name = Path.GetFileName(path);
         }
 
-        /// <summary>Reads the file's elements by tag: name, text, label, low-value, high-value and display: none.</summary>
+        /// <summary>Reads the file's elements by tag: name, text, label, low-value, high-value, a toggle's value and display: none.</summary>
         public VisualElement CloneTree()
         {
             XElement document = XElement.Load(Path.Combine(AppContext.BaseDirectory, path));
@@ -177,7 +177,7 @@ namespace UnityEngine.UIElements
                 "Button" => new Button { text = Attr("text") ?? "" },
                 "Label" => new Label { text = Attr("text") ?? "" },
                 "Slider" => new Slider { label = Attr("label") ?? "" },
-                "Toggle" => new Toggle { label = Attr("label") ?? "" },
+                "Toggle" => new Toggle { label = Attr("label") ?? "", value = Attr("value") == "true" },
                 "DropdownField" => new DropdownField { label = Attr("label") ?? "" },
                 _ => new VisualElement()
             };
