@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 public class CanvasButtonEffects : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler
 {
     private Vector3 originalScale;
+    private bool isHovered;
 
     void Start()
     {
@@ -16,11 +17,13 @@ public class CanvasButtonEffects : MonoBehaviour, IPointerEnterHandler, IPointer
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+        isHovered = true;
         transform.localScale = originalScale * 1.05f;
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
+        isHovered = false;
         transform.localScale = originalScale;
     }
 
@@ -31,9 +34,9 @@ public class CanvasButtonEffects : MonoBehaviour, IPointerEnterHandler, IPointer
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        // Returns to the hover size, since the pointer is usually still over the element on
-        // release.
-        transform.localScale = originalScale * 1.05f;
+        // Returns to the hover size while the pointer is still over the element, else to the base
+        // size.
+        transform.localScale = isHovered ? originalScale * 1.05f : originalScale;
     }
 
     void OnDisable()

@@ -118,16 +118,19 @@ public class MainMenuController : MonoBehaviour
     {
         // Устанавливаем опорную точку масштабирования точно в центр кнопки
         button.style.transformOrigin = new TransformOrigin(Length.Percent(50), Length.Percent(50));
+        bool hovered = false;
 
         // Эффект при наведении курсора мыши (слегка увеличиваем)
         button.RegisterCallback<PointerEnterEvent>((evt) => 
         {
+            hovered = true;
             button.style.scale = new Scale(new Vector3(1.05f, 1.05f, 1f));
         });
 
         // Эффект при убирании курсора (возвращаем в исходное положение)
         button.RegisterCallback<PointerLeaveEvent>((evt) => 
         {
+            hovered = false;
             button.style.scale = new Scale(new Vector3(1.0f, 1.0f, 1f));
         });
 
@@ -140,9 +143,9 @@ public class MainMenuController : MonoBehaviour
         // Эффект при отпускании кнопки мыши (резиновый отскок)
         button.RegisterCallback<PointerUpEvent>((evt) => 
         {
-            // Returns to the hover size rather than 1, since the pointer is still over the button
-            // on release.
-            button.style.scale = new Scale(new Vector3(1.05f, 1.05f, 1f));
+            // Returns to the hover size while the pointer is still over the button, else to 1.
+            float size = hovered ? 1.05f : 1.0f;
+            button.style.scale = new Scale(new Vector3(size, size, 1f));
         });
     }
 
@@ -303,7 +306,8 @@ public class MainMenuController : MonoBehaviour
     // Синхронизация громкости музыки (при -40dB звук полностью заглушается до -80dB)
     void OnMusicVolumeChanged(ChangeEvent<float> evt)
     {
-        if (mainMixer != null)
+        // While the sound toggle is off the slider only moves; turning sound on applies it.
+        if (mainMixer != null && (soundToggle == null || soundToggle.value))
         {
             // -39 dB or lower is pushed to -80 dB for full silence; a value of -20 passes through
             // unchanged.
@@ -315,9 +319,9 @@ public class MainMenuController : MonoBehaviour
     // Синхронизация громкости звуковых эффектов (при -40dB звук полностью заглушается до -80dB)
     void OnSFXVolumeChanged(ChangeEvent<float> evt)
     {
-        if (mainMixer != null)
+        if (mainMixer != null && (soundToggle == null || soundToggle.value))
         {
-            // Same -39 dB to -80 dB mute rule as the music slider.
+            // Same -39 dB to -80 dB mute rule and sound-toggle check as the music slider.
             float valueToSet = evt.newValue <= -39f ? -80f : evt.newValue;
             mainMixer.SetFloat("SFXVol", valueToSet);
         }
@@ -330,12 +334,12 @@ public class MainMenuController : MonoBehaviour
         {
             if (evt.newValue) // Вкл = восстанавливаем позиции ползунков
             {
-                // Turning sound back on re-applies the slider values as-is, skipping the -80 dB
-                // mute mapping the slider handlers use.
+                // Turning sound back on re-applies the slider values with the slider handlers'
+                // -39 dB to -80 dB mute mapping.
                 float mVal = musicSlider != null ? musicSlider.value : 0f;
                 float sVal = sfxSlider != null ? sfxSlider.value : 0f;
-                mainMixer.SetFloat("MusicVol", mVal);
-                mainMixer.SetFloat("SFXVol", sVal);
+                mainMixer.SetFloat("MusicVol", mVal <= -39f ? -80f : mVal);
+                mainMixer.SetFloat("SFXVol", sVal <= -39f ? -80f : sVal);
             }
             else // Выкл = полностью опускаем громкость в минимум
             {
