@@ -148,8 +148,8 @@ public class GridManager : MonoBehaviour
         
         if (comboTextPrefab != null)
         {
-            Vector3 allyCombatArea = new Vector3(0, 7f, 0); 
-            GameObject comboObj = Instantiate(comboTextPrefab, allyCombatArea, Quaternion.identity);
+            Vector3 popupPosition = new Vector3(0, 7f, 0);
+            GameObject comboObj = Instantiate(comboTextPrefab, popupPosition, Quaternion.identity);
             ComboText comboScript = comboObj.GetComponent<ComboText>();
 
             if (comboScript != null)
