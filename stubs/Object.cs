@@ -86,8 +86,6 @@ namespace UnityEngine
             if (!prefab) World.objects.Add(this);
         }
 
-        internal override bool Alive => !destroyed;
-
         public T AddComponent<T>() where T : Component, new()
         {
             T component = new T { gameObject = this };
